@@ -537,8 +537,6 @@ namespace IXVEVO.Libraries.Cva
 
                     // Get check flags
                     bool hasSilentCommand = HasProperSilentInstallCommandLine();
-                    // Decided from field 2 of each detail line. CheckDetailFileInfoLine instead
-                    // routes on field 1, so the two tests read different fields.
                     bool isBiosSoftpaq = IsBiosSoftPaq();
                     bool supportsThisSysId = SupportsThisSystemId(strDetectedSystemId);
                     bool supportsThisDevice = SupportsTheseDevices(arrayDetectedDevices);
@@ -977,7 +975,7 @@ namespace IXVEVO.Libraries.Cva
                         string[] strParts = strLine.Split(new char[] { '=', ',', ';' });
                         if (strParts.Length >= 6)
                         {
-                            if (strParts[2].IndexOf("rom", StringComparison.OrdinalIgnoreCase) >= 0)
+                            if (strParts[1].IndexOf("rom", StringComparison.OrdinalIgnoreCase) >= 0)
                             {
                                 bIsBiosSoftPaq = true;
                                 break;
@@ -1371,14 +1369,10 @@ namespace IXVEVO.Libraries.Cva
             return (iecResult);
         }
 
-        /// <summary>
-        /// The log routine name matches the BIOS routine's name, so log entries from both look the
-        /// same.
-        /// </summary>
         private CvaFile.EnumInstallCode CheckDetailFileInfoLineAgainstRegularSoftPaq(string strDetectedSSMOS,
             string[] strDetailFileInfoParts)
         {
-            const string strLogRoutine = "CheckDetailFileInfoLineAgainstBIOSSoftPaq()";
+            const string strLogRoutine = "CheckDetailFileInfoLineAgainstRegularSoftPaq()";
             CvaFile.EnumInstallCode iecResult = CvaFile.EnumInstallCode.ErrorGeneral;
 
             m_logClass.LogRoutineIn(strLogRoutine);
@@ -1535,7 +1529,8 @@ namespace IXVEVO.Libraries.Cva
 
         /// <summary>
         /// Builds the path from the file name and a directory field that holds a variable,
-        /// optionally followed by a sub-path. Returns an empty string if either input is empty.
+        /// optionally followed by a sub-path, or a fully qualified path. Returns an empty string if
+        /// either input is empty.
         /// </summary>
         private string GetFullDetailFilename(string strFilename,
             string strDirectory)
@@ -1557,13 +1552,13 @@ namespace IXVEVO.Libraries.Cva
                     // VB.
 
                     string[] a = strDirectory.Split(new char[] { '>' });
-                    if (a.Length > 0)
+                    if (a.Length > 1)
                     {
                         string[] b = a[0].Split(new char[] { '<', '>' });
                         if (b.Length > 0)
                         {
-                            // b[1] exists only when a[0] contains '<'. Without one, this throws,
-                            // the exception is logged, and an empty string is returned.
+                            // b[1] exists only when a[0] contains '<'. A field with '>' but no '<'
+                            // throws, the exception is logged, and an empty string is returned.
                             string strDirectoryVariable = '<' + b[1] + '>';
                             string strExpandedVariable = ExpandDirectoryVariable(strDirectoryVariable);
 

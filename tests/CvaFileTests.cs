@@ -146,6 +146,28 @@ W764_INFPath=src\drivers\w7
         }
 
         [Fact]
+        public void BiosPackageWithoutSilentInstallIsStillEvaluated()
+        {
+            File.WriteAllText(Path.Combine(m_strFolder, "test.cva"), strBaseCva
+                .Replace("x.dll=<drivers>,0x1,0x0,0x0,0x0", "bios.bin=rom,0x0,03,15,20,17")
+                .Replace(@"SilentInstall=""setup.exe"" -s", ""));
+            CvaFile cva = new CvaFile(m_logClass, Path.Combine(m_strFolder, "test.cva"));
+
+            Assert.Equal(CvaFile.EnumInstallCode.SameVersionInstalled,
+                cva.DetermineInstalledStatus(arrayDevices, "8470", "WT64", "01.02.03", "03/15/2017"));
+        }
+
+        [Fact]
+        public void DetailLineWithFullyQualifiedDirectoryComparesItsFile()
+        {
+            InstallFile(m_strFolder, "tool.dll");
+            CvaFile cva = OpenCva("x.dll=<drivers>,0x1,0x0,0x0,0x0", "tool.dll=" + m_strFolder + ",0x1,0x0,0x0,0x1");
+
+            Assert.Equal(CvaFile.EnumInstallCode.OlderVersionInstalled,
+                cva.DetermineInstalledStatus(arrayDevices, "8470", "WT64", "", ""));
+        }
+
+        [Fact]
         public void InstallCodeStringNamesTheCode()
         {
             CvaFile cva = OpenCva();
