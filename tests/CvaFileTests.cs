@@ -69,12 +69,12 @@ W764_INFPath=src\drivers\w7
         }
 
         /// <summary>
-        /// Writes the base CVA file, with one piece of text replaced when one is given, and opens it.
+        /// Writes the CVA text, the base one unless another is given, to a file and opens it.
         /// </summary>
-        private CvaFile OpenCva(string strOld = null, string strNew = null)
+        private CvaFile OpenCva(string strCva = strBaseCva)
         {
             string strFilename = Path.Combine(m_strFolder, "test.cva");
-            File.WriteAllText(strFilename, strOld == null ? strBaseCva : strBaseCva.Replace(strOld, strNew));
+            File.WriteAllText(strFilename, strCva);
             return (new CvaFile(m_logClass, strFilename));
         }
 
@@ -127,7 +127,7 @@ W764_INFPath=src\drivers\w7
         public void RegularPackageComparesInstalledFile(string strName, string strCvaVersion, CvaFile.EnumInstallCode iecExpected)
         {
             InstallFile(m_strDriversFolder, "x.dll");
-            CvaFile cva = OpenCva("x.dll=<drivers>,0x1,0x0,0x0,0x0", strName + "=<drivers>," + strCvaVersion);
+            CvaFile cva = OpenCva(strBaseCva.Replace("x.dll=<drivers>,0x1,0x0,0x0,0x0", strName + "=<drivers>," + strCvaVersion));
 
             Assert.Equal(iecExpected, cva.DetermineInstalledStatus(arrayDevices, "8470", "WT64", "", ""));
             Assert.Equal(iecExpected, cva.InstallCode);
@@ -137,7 +137,7 @@ W764_INFPath=src\drivers\w7
         [Fact]
         public void BiosPackageComparesVersionAndDate()
         {
-            CvaFile cva = OpenCva("x.dll=<drivers>,0x1,0x0,0x0,0x0", "bios.bin=rom,0x0,03,15,20,17");
+            CvaFile cva = OpenCva(strBaseCva.Replace("x.dll=<drivers>,0x1,0x0,0x0,0x0", "bios.bin=rom,0x0,03,15,20,17"));
 
             Assert.Equal(CvaFile.EnumInstallCode.OlderVersionInstalled,
                 cva.DetermineInstalledStatus(arrayDevices, "8470", "WT64", "01.02.02", "03/14/2017"));
@@ -148,10 +148,9 @@ W764_INFPath=src\drivers\w7
         [Fact]
         public void BiosPackageWithoutSilentInstallIsStillEvaluated()
         {
-            File.WriteAllText(Path.Combine(m_strFolder, "test.cva"), strBaseCva
+            CvaFile cva = OpenCva(strBaseCva
                 .Replace("x.dll=<drivers>,0x1,0x0,0x0,0x0", "bios.bin=rom,0x0,03,15,20,17")
                 .Replace(@"SilentInstall=""setup.exe"" -s", ""));
-            CvaFile cva = new CvaFile(m_logClass, Path.Combine(m_strFolder, "test.cva"));
 
             Assert.Equal(CvaFile.EnumInstallCode.SameVersionInstalled,
                 cva.DetermineInstalledStatus(arrayDevices, "8470", "WT64", "01.02.03", "03/15/2017"));
@@ -161,7 +160,7 @@ W764_INFPath=src\drivers\w7
         public void DetailLineWithFullyQualifiedDirectoryComparesItsFile()
         {
             InstallFile(m_strFolder, "tool.dll");
-            CvaFile cva = OpenCva("x.dll=<drivers>,0x1,0x0,0x0,0x0", "tool.dll=" + m_strFolder + ",0x1,0x0,0x0,0x1");
+            CvaFile cva = OpenCva(strBaseCva.Replace("x.dll=<drivers>,0x1,0x0,0x0,0x0", "tool.dll=" + m_strFolder + ",0x1,0x0,0x0,0x1"));
 
             Assert.Equal(CvaFile.EnumInstallCode.OlderVersionInstalled,
                 cva.DetermineInstalledStatus(arrayDevices, "8470", "WT64", "", ""));
@@ -204,16 +203,16 @@ W764_INFPath=src\drivers\w7
         }
 
         [Theory]
-        [InlineData("0x1,0x0,0x0,0x0", "0x1,0x0,0x0,0x0,WIN7", "8470", CvaFile.EnumInstallCode.NotOSMatch)]
-        [InlineData(null, null, "1234", CvaFile.EnumInstallCode.ErrorSysIdNotSupported)]
-        [InlineData(@"SilentInstall=""setup.exe"" -s", "Install=setup.exe", "8470", CvaFile.EnumInstallCode.ErrorSilentInstall)]
-        [InlineData("DEV_1234=", "DEV_9999=", "8470", CvaFile.EnumInstallCode.NotApplicable)]
-        public void PackageThatDoesNotApplyGetsItsCode(string strOld, string strNew, string strSystemId, CvaFile.EnumInstallCode iecExpected)
+        [InlineData("0x1,0x0,0x0,0x0", "0x1,0x0,0x0,0x0,WIN7", CvaFile.EnumInstallCode.NotOSMatch)]
+        [InlineData("SysId1=0x8470", "SysId1=0x1234", CvaFile.EnumInstallCode.ErrorSysIdNotSupported)]
+        [InlineData(@"SilentInstall=""setup.exe"" -s", "Install=setup.exe", CvaFile.EnumInstallCode.ErrorSilentInstall)]
+        [InlineData("DEV_1234=", "DEV_9999=", CvaFile.EnumInstallCode.NotApplicable)]
+        public void PackageThatDoesNotApplyGetsItsCode(string strOld, string strNew, CvaFile.EnumInstallCode iecExpected)
         {
             InstallFile(m_strDriversFolder, "x.dll");
-            CvaFile cva = OpenCva(strOld, strNew);
+            CvaFile cva = OpenCva(strBaseCva.Replace(strOld, strNew));
 
-            Assert.Equal(iecExpected, cva.DetermineInstalledStatus(arrayDevices, strSystemId, "WIN10", "", ""));
+            Assert.Equal(iecExpected, cva.DetermineInstalledStatus(arrayDevices, "8470", "WIN10", "", ""));
         }
 
         [Fact]
