@@ -1259,7 +1259,7 @@ namespace IXVEVO.Libraries.Cva
             // The cva will always be larger than the system because it could contain a patch suffix.
             if(cvaver.Length > systemver.Length)
             {
-                return cvaver.Substring(cvaver.Length - systemver.Length).CompareTo(systemver);
+                return cvaver.Substring(0, systemver.Length).CompareTo(systemver);
             }
             else if(cvaver.Length == systemver.Length)
             {

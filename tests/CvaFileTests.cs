@@ -143,6 +143,13 @@ W764_INFPath=src\drivers\w7
                 cva.DetermineInstalledStatus(arrayDevices, "8470", "WT64", "01.02.02", "03/14/2017"));
             Assert.Equal(CvaFile.EnumInstallCode.SameVersionInstalled,
                 cva.DetermineInstalledStatus(arrayDevices, "8470", "WT64", "01.02.03", "03/15/2017"));
+
+            // A patch suffix on the package version is left out of the comparison
+            cva = OpenCva(strBaseCva
+                .Replace("x.dll=<drivers>,0x1,0x0,0x0,0x0", "bios.bin=rom,0x0,03,15,20,17")
+                .Replace("Version=01.02.03", "Version=01.02.03A"));
+            Assert.Equal(CvaFile.EnumInstallCode.SameVersionInstalled,
+                cva.DetermineInstalledStatus(arrayDevices, "8470", "WT64", "01.02.03", "03/15/2017"));
         }
 
         [Fact]
