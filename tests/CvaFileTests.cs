@@ -48,6 +48,7 @@ DPB_Compliant=1
 WT64_INFPath=src\drivers\x64
 W764_INFPath=src\drivers\w7
 ";
+        private static readonly string strBiosCva = strBaseCva.Replace("x.dll=<drivers>,0x1,0x0,0x0,0x0", "bios.bin=rom,0x0,03,15,20,17");
         private static readonly string[] arrayDevices = { @"PCI\VEN_8086&DEV_1234&SUBSYS_0000" };
 
         private string m_strFolder;
@@ -137,7 +138,7 @@ W764_INFPath=src\drivers\w7
         [Fact]
         public void BiosPackageComparesVersionAndDate()
         {
-            CvaFile cva = OpenCva(strBaseCva.Replace("x.dll=<drivers>,0x1,0x0,0x0,0x0", "bios.bin=rom,0x0,03,15,20,17"));
+            CvaFile cva = OpenCva(strBiosCva);
 
             Assert.Equal(CvaFile.EnumInstallCode.OlderVersionInstalled,
                 cva.DetermineInstalledStatus(arrayDevices, "8470", "WT64", "01.02.02", "03/14/2017"));
@@ -145,8 +146,7 @@ W764_INFPath=src\drivers\w7
                 cva.DetermineInstalledStatus(arrayDevices, "8470", "WT64", "01.02.03", "03/15/2017"));
 
             // A patch suffix on the package version is left out of the comparison
-            cva = OpenCva(strBaseCva
-                .Replace("x.dll=<drivers>,0x1,0x0,0x0,0x0", "bios.bin=rom,0x0,03,15,20,17")
+            cva = OpenCva(strBiosCva
                 .Replace("Version=01.02.03", "Version=01.02.03A"));
             Assert.Equal(CvaFile.EnumInstallCode.SameVersionInstalled,
                 cva.DetermineInstalledStatus(arrayDevices, "8470", "WT64", "01.02.03", "03/15/2017"));
@@ -155,8 +155,7 @@ W764_INFPath=src\drivers\w7
         [Fact]
         public void BiosPackageWithoutSilentInstallIsStillEvaluated()
         {
-            CvaFile cva = OpenCva(strBaseCva
-                .Replace("x.dll=<drivers>,0x1,0x0,0x0,0x0", "bios.bin=rom,0x0,03,15,20,17")
+            CvaFile cva = OpenCva(strBiosCva
                 .Replace(@"SilentInstall=""setup.exe"" -s", ""));
 
             Assert.Equal(CvaFile.EnumInstallCode.SameVersionInstalled,
