@@ -563,7 +563,7 @@ namespace IXVEVO.Libraries.Cva
                                         // Capture the highest installation code once all
                                         // lines in the detail file information section have been
                                         // investigated
-                                        iecInstallCode = (int)iecInstallCode > (int)iecTempInstallCode ? iecInstallCode : iecTempInstallCode;
+                                        iecInstallCode = iecInstallCode > iecTempInstallCode ? iecInstallCode : iecTempInstallCode;
 
                                         m_strTraceMessage += string.Format("\n");
                                     }
@@ -575,7 +575,7 @@ namespace IXVEVO.Libraries.Cva
 
                                     // Unless some other code has a higher numeric value,
                                     // return the no detail info code
-                                    iecInstallCode = (CvaFile.EnumInstallCode)((int)iecInstallCode > (int)CvaFile.EnumInstallCode.ErrorNoDetailInfo ? (int)iecInstallCode : (int)CvaFile.EnumInstallCode.ErrorNoDetailInfo);
+                                    iecInstallCode = iecInstallCode > CvaFile.EnumInstallCode.ErrorNoDetailInfo ? iecInstallCode : CvaFile.EnumInstallCode.ErrorNoDetailInfo;
                                 }
                             }
                             else
@@ -584,7 +584,7 @@ namespace IXVEVO.Libraries.Cva
 
                                 // Unless some other code has a higher numeric value,
                                 // return the not applicable code
-                                iecInstallCode = (CvaFile.EnumInstallCode)((int)iecInstallCode > (int)CvaFile.EnumInstallCode.NotApplicable ? (int)iecInstallCode : (int)CvaFile.EnumInstallCode.NotApplicable);
+                                iecInstallCode = iecInstallCode > CvaFile.EnumInstallCode.NotApplicable ? iecInstallCode : CvaFile.EnumInstallCode.NotApplicable;
                             }
                         }
                         else
@@ -594,7 +594,7 @@ namespace IXVEVO.Libraries.Cva
 
                             // Ensure that we get the proper error code (i.e. check to see if some
                             // other overriding error code is present)...
-                            iecInstallCode = (CvaFile.EnumInstallCode)((int)iecInstallCode > (int)CvaFile.EnumInstallCode.ErrorSysIdNotSupported ? (int)iecInstallCode : (int)CvaFile.EnumInstallCode.ErrorSysIdNotSupported);
+                            iecInstallCode = iecInstallCode > CvaFile.EnumInstallCode.ErrorSysIdNotSupported ? iecInstallCode : CvaFile.EnumInstallCode.ErrorSysIdNotSupported;
                         }
                     }
                     else if (!hasSilentCommand)
@@ -605,7 +605,7 @@ namespace IXVEVO.Libraries.Cva
 
                         // Ensure that we get the proper error code (i.e. check to see if some
                         // other overriding error code is present)...
-                        iecInstallCode = (CvaFile.EnumInstallCode)((int)iecInstallCode > (int)CvaFile.EnumInstallCode.ErrorSilentInstall ? (int)iecInstallCode : (int)CvaFile.EnumInstallCode.ErrorSilentInstall);
+                        iecInstallCode = iecInstallCode > CvaFile.EnumInstallCode.ErrorSilentInstall ? iecInstallCode : CvaFile.EnumInstallCode.ErrorSilentInstall;
                     }
                     else
                     {
@@ -616,7 +616,7 @@ namespace IXVEVO.Libraries.Cva
 
                         // Ensure that we get the proper error code (i.e. check to see if some
                         // other overriding error code is present)...
-                        iecInstallCode = (CvaFile.EnumInstallCode)((int)iecInstallCode > (int)CvaFile.EnumInstallCode.ErrorSilentInstall ? (int)iecInstallCode : (int)CvaFile.EnumInstallCode.ErrorSilentInstall);
+                        iecInstallCode = iecInstallCode > CvaFile.EnumInstallCode.ErrorSilentInstall ? iecInstallCode : CvaFile.EnumInstallCode.ErrorSilentInstall;
                     }
                 }
                 else
@@ -626,7 +626,7 @@ namespace IXVEVO.Libraries.Cva
 
                     // Ensure that we get the proper error code (i.e. check to see if some
                     // other overriding error code is present)...
-                    iecInstallCode = (CvaFile.EnumInstallCode)((int)iecInstallCode > (int)CvaFile.EnumInstallCode.ErrorNoExtCvaFile ? (int)iecInstallCode : (int)CvaFile.EnumInstallCode.ErrorNoExtCvaFile);
+                    iecInstallCode = iecInstallCode > CvaFile.EnumInstallCode.ErrorNoExtCvaFile ? iecInstallCode : CvaFile.EnumInstallCode.ErrorNoExtCvaFile;
                 }
 
                 m_strTraceMessage += string.Format("Install code: [{0:s}]\n", iecInstallCode.ToString());
@@ -1628,19 +1628,19 @@ namespace IXVEVO.Libraries.Cva
                     if (string.Compare(strVariable, CVA_WINDIR, StringComparison.OrdinalIgnoreCase) == 0)
                     {
                         // <windir>
-                        Shell32Dll.SHGetFolderPath((IntPtr)0, Shell32Dll.CSIDL_WINDOWS, (IntPtr)0, 0, p);
+                        Shell32Dll.SHGetFolderPath(IntPtr.Zero, Shell32Dll.CSIDL_WINDOWS, IntPtr.Zero, 0, p);
                         strDirectory = p.ToString();
                     }
                     else if (string.Compare(strVariable, CVA_WINSYSDIR, StringComparison.OrdinalIgnoreCase) == 0)
                     {
                         // <winsysdir>
-                        Shell32Dll.SHGetFolderPath((IntPtr)0, Shell32Dll.CSIDL_SYSTEM, (IntPtr)0, 0, p);
+                        Shell32Dll.SHGetFolderPath(IntPtr.Zero, Shell32Dll.CSIDL_SYSTEM, IntPtr.Zero, 0, p);
                         strDirectory = p.ToString();
                     }
                     else if (string.Compare(strVariable, CVA_WINDISK, StringComparison.OrdinalIgnoreCase) == 0)
                     {
                         // <windisk>
-                        Shell32Dll.SHGetFolderPath((IntPtr)0, Shell32Dll.CSIDL_WINDOWS, (IntPtr)0, 0, p);
+                        Shell32Dll.SHGetFolderPath(IntPtr.Zero, Shell32Dll.CSIDL_WINDOWS, IntPtr.Zero, 0, p);
                         // Keeps only the first two characters of the folder path, the drive letter
                         // and colon, such as "C:".
                         strDirectory = p.ToString().Substring(0, 2);
@@ -1648,7 +1648,7 @@ namespace IXVEVO.Libraries.Cva
                     else if (string.Compare(strVariable, CVA_WINSYSDISK, StringComparison.OrdinalIgnoreCase) == 0)
                     {
                         // <winsysdisk>
-                        Shell32Dll.SHGetFolderPath((IntPtr)0, Shell32Dll.CSIDL_SYSTEM, (IntPtr)0, 0, p);
+                        Shell32Dll.SHGetFolderPath(IntPtr.Zero, Shell32Dll.CSIDL_SYSTEM, IntPtr.Zero, 0, p);
                         strDirectory = p.ToString().Substring(0, 2);
                     }
                     else if (string.Compare(strVariable, CVA_WINSYSDRIVERS, StringComparison.OrdinalIgnoreCase) == 0)
@@ -1659,7 +1659,7 @@ namespace IXVEVO.Libraries.Cva
                     else if (string.Compare(strVariable, CVA_PROGFILES, StringComparison.OrdinalIgnoreCase) == 0)
                     {
                         // <programfiles>
-                        Shell32Dll.SHGetFolderPath((IntPtr)0, Shell32Dll.CSIDL_PROGRAM_FILES, (IntPtr)0, 0, p);
+                        Shell32Dll.SHGetFolderPath(IntPtr.Zero, Shell32Dll.CSIDL_PROGRAM_FILES, IntPtr.Zero, 0, p);
                         strDirectory = p.ToString();
                     }
                     else if (string.Compare(strVariable, CVA_PROGFILESDIR, StringComparison.OrdinalIgnoreCase) == 0)
@@ -1670,13 +1670,13 @@ namespace IXVEVO.Libraries.Cva
                     else if (string.Compare(strVariable, CVA_COMMONFILES, StringComparison.OrdinalIgnoreCase) == 0)
                     {
                         // <commonfilesdir>
-                        Shell32Dll.SHGetFolderPath((IntPtr)0, CSIDL_PROGRAM_FILES_COMMON, (IntPtr)0, 0, p);
+                        Shell32Dll.SHGetFolderPath(IntPtr.Zero, CSIDL_PROGRAM_FILES_COMMON, IntPtr.Zero, 0, p);
                         strDirectory = p.ToString();
                     }
                     else if (string.Compare(strVariable, CVA_FONTDIR, StringComparison.OrdinalIgnoreCase) == 0)
                     {
                         // <fontdir>
-                        Shell32Dll.SHGetFolderPath((IntPtr)0, Shell32Dll.CSIDL_FONTS, (IntPtr)0, 0, p);
+                        Shell32Dll.SHGetFolderPath(IntPtr.Zero, Shell32Dll.CSIDL_FONTS, IntPtr.Zero, 0, p);
                         strDirectory = p.ToString();
                     }
                     else if (string.Compare(strVariable, CVA_REGKEY, StringComparison.OrdinalIgnoreCase) == 0)
@@ -1691,13 +1691,13 @@ namespace IXVEVO.Libraries.Cva
                     else if (string.Compare(strVariable, CVA_WINSYSDIRX86, StringComparison.OrdinalIgnoreCase) == 0)
                     {
                         // <winsysdirx86>
-                        Shell32Dll.SHGetFolderPath((IntPtr)0, Shell32Dll.CSIDL_SYSTEMX86, (IntPtr)0, 0, p);
+                        Shell32Dll.SHGetFolderPath(IntPtr.Zero, Shell32Dll.CSIDL_SYSTEMX86, IntPtr.Zero, 0, p);
                         strDirectory = p.ToString();
                     }
                     else if (string.Compare(strVariable, CVA_WINSYSDISKX86, StringComparison.OrdinalIgnoreCase) == 0)
                     {
                         // <winsysdiskx86>
-                        Shell32Dll.SHGetFolderPath((IntPtr)0, Shell32Dll.CSIDL_SYSTEMX86, (IntPtr)0, 0, p);
+                        Shell32Dll.SHGetFolderPath(IntPtr.Zero, Shell32Dll.CSIDL_SYSTEMX86, IntPtr.Zero, 0, p);
                         strDirectory = p.ToString().Substring(0, 2);
                     }
                     else if (string.Compare(strVariable, CVA_WINSYSDRIVERSX86, StringComparison.OrdinalIgnoreCase) == 0)
@@ -1708,7 +1708,7 @@ namespace IXVEVO.Libraries.Cva
                     else if (string.Compare(strVariable, CVA_PROGFILESX86, StringComparison.OrdinalIgnoreCase) == 0)
                     {
                         // <programfilesx86>
-                        Shell32Dll.SHGetFolderPath((IntPtr)0, Shell32Dll.CSIDL_PROGRAM_FILESX86, (IntPtr)0, 0, p);
+                        Shell32Dll.SHGetFolderPath(IntPtr.Zero, Shell32Dll.CSIDL_PROGRAM_FILESX86, IntPtr.Zero, 0, p);
                         strDirectory = p.ToString();
                     }
                     else if (string.Compare(strVariable, CVA_PROGFILESDIRX86, StringComparison.OrdinalIgnoreCase) == 0)
@@ -1719,7 +1719,7 @@ namespace IXVEVO.Libraries.Cva
                     else if (string.Compare(strVariable, CVA_COMMONFILESX86, StringComparison.OrdinalIgnoreCase) == 0)
                     {
                         // <commonfilesdirx86>
-                        Shell32Dll.SHGetFolderPath((IntPtr)0, CSIDL_PROGRAM_FILES_COMMONX86, (IntPtr)0, 0, p);
+                        Shell32Dll.SHGetFolderPath(IntPtr.Zero, CSIDL_PROGRAM_FILES_COMMONX86, IntPtr.Zero, 0, p);
                         strDirectory = p.ToString();
                     }
                     else if (string.Compare(strVariable, CVA_DRIVERSX86, StringComparison.OrdinalIgnoreCase) == 0)
