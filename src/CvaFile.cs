@@ -165,8 +165,8 @@ namespace IXVEVO.Libraries.Cva
         };
 
         // Class variables
-        private IXVEVO.Libraries.TextLog.LogClass m_logClass;
-        private IXVEVO.Libraries.Ini.IniFile m_ifIniFile;
+        private LogClass m_logClass;
+        private IniFile m_ifIniFile;
         private string m_strFilename = "";
         private string m_strTraceMessage = "";
         private string[] m_arrayDescriptionSection;
@@ -178,7 +178,7 @@ namespace IXVEVO.Libraries.Cva
         private bool m_bSystemMustBeRebooted = false;
         private CvaFile.EnumInstallCode m_enumInstallCode = CvaFile.EnumInstallCode.ErrorGeneral;
 
-        public CvaFile(IXVEVO.Libraries.TextLog.LogClass logClass, string strFilename)
+        public CvaFile(LogClass logClass, string strFilename)
         {
             // Instantiate the passed log file parameter
             if (logClass != null)
@@ -519,8 +519,8 @@ namespace IXVEVO.Libraries.Cva
             // Starts at the lowest value (-6), so any branch below replaces it through the max
             // comparisons. If an exception is thrown before any assignment, ErrorGeneral is
             // returned and stored.
-            IXVEVO.Libraries.Cva.CvaFile.EnumInstallCode iecInstallCode = CvaFile.EnumInstallCode.ErrorGeneral;
-            IXVEVO.Libraries.Cva.CvaFile.EnumInstallCode iecTempInstallCode = CvaFile.EnumInstallCode.ErrorGeneral;
+            CvaFile.EnumInstallCode iecInstallCode = CvaFile.EnumInstallCode.ErrorGeneral;
+            CvaFile.EnumInstallCode iecTempInstallCode = CvaFile.EnumInstallCode.ErrorGeneral;
             m_logClass.LogRoutineIn(strLogRoutine);
 
             // Initialize class member variables
