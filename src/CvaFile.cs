@@ -378,8 +378,7 @@ namespace IXVEVO.Libraries.Cva
         {
             get
             {
-                string str = m_ifIniFile.IniReadValue(constSection_General, constKey_General_VendorName);
-                return str;
+                return (m_ifIniFile.IniReadValue(constSection_General, constKey_General_VendorName));
             }
         }
         public string[] Key_W732_Paths
