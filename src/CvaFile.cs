@@ -80,26 +80,16 @@ namespace IXVEVO.Libraries.Cva
         {
             ErrorGeneral = -6,
             ErrorNoExtCvaFile = -5,
-            ErrorSilentInstall
-                = -4,
-            ErrorSysIdNotSupported
-                = -3,
-            ErrorNoDetailInfo
-                = -2,
-            ErrorFileVersion
-                = -1,
-            NotApplicable
-                = 0,
-            NotOSMatch
-                = 1,
-            NotInstalled
-                = 2,
-            OlderVersionInstalled
-                = 3,
-            SameVersionInstalled
-                = 4,
-            NewerVersionInstalled
-                = 5,
+            ErrorSilentInstall = -4,
+            ErrorSysIdNotSupported = -3,
+            ErrorNoDetailInfo = -2,
+            ErrorFileVersion = -1,
+            NotApplicable = 0,
+            NotOSMatch = 1,
+            NotInstalled = 2,
+            OlderVersionInstalled = 3,
+            SameVersionInstalled = 4,
+            NewerVersionInstalled = 5,
             DownloadOnly = 6
         }
 
@@ -107,15 +97,15 @@ namespace IXVEVO.Libraries.Cva
         private string[] strInstallCodeStrings = {
             "General error",
             "No external CVA file found",
-                "Silent install command missing",
-                "System Id section not found in CVA file",
-                "File information section not found in CVA file",
-                "Error getting file version",
-                "Not Applicable - device not found",
-                "Not Applicable - OS not supported",
-                "Not installed",
-                "Newer version available",
-                "Up to date", "Up to date", "Download only"
+            "Silent install command missing",
+            "System Id section not found in CVA file",
+            "File information section not found in CVA file",
+            "Error getting file version",
+            "Not Applicable - device not found",
+            "Not Applicable - OS not supported",
+            "Not installed",
+            "Newer version available",
+            "Up to date", "Up to date", "Download only"
         };
 
         // Constants defining the directory environment variables plus one registry variable definition
@@ -508,7 +498,7 @@ namespace IXVEVO.Libraries.Cva
         /// #define DOWNLOADONLY					6
         /// </returns>
         public CvaFile.EnumInstallCode DetermineInstalledStatus(
-        string[] arrayDetectedDevices,
+            string[] arrayDetectedDevices,
             string strDetectedSystemId,
             string strDetectedSSMOS,
             string strBIOSVersionShort,
@@ -1187,7 +1177,7 @@ namespace IXVEVO.Libraries.Cva
         /// after any caught exception.
         /// </summary>
         private CvaFile.EnumInstallCode CheckDetailFileInfoLine(string strDetectedSSMOS,
-        string strBIOSVersionShort,
+            string strBIOSVersionShort,
             string strBIOSReleaseDate,
             string strLine)
         {
@@ -1254,7 +1244,7 @@ namespace IXVEVO.Libraries.Cva
         /// <param name="systemver">the version previously exported and split at a space</param>
         /// <returns></returns>
         private int SmartCompare(string cvaver, string systemver)
-        { 
+        {
             // The cva will always be larger than the system because it could contain a patch suffix.
             if(cvaver.Length > systemver.Length)
             {
@@ -1262,7 +1252,7 @@ namespace IXVEVO.Libraries.Cva
             }
             else if(cvaver.Length == systemver.Length)
             {
-               // No support for patches, Compare Normally
+                // No support for patches, Compare Normally
                 return cvaver.CompareTo(systemver);
             }
             else
@@ -1576,7 +1566,7 @@ namespace IXVEVO.Libraries.Cva
                                 else
                                 {
                                     string strDirDelimiter =
-                                    strExpandedVariable.Substring(strExpandedVariable.Length - 1) != "\\" ? "\\" : "";
+                                        strExpandedVariable.Substring(strExpandedVariable.Length - 1) != "\\" ? "\\" : "";
                                     strResult = string.Format("{0:s}{1:s}{2:s}", strExpandedVariable,
                                         strDirDelimiter, strFilename);
                                 }
